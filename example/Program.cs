@@ -34,15 +34,7 @@ class Program
         SqlFactoryDA.getDomiciliosDA(cs).Save("Importadora Norte", "30-98765432-1", "Responsable Inscripto", "Calle 1 234", "1000", "CABA");
         Console.WriteLine("Domicilios: " + SqlFactoryDA.getDomiciliosDA(cs).LoadDomicilio().Dtdomicilios.Rows.Count);
 
-        int nro;
-        try
-        {
-            nro = SqlFactoryDA.getGuardarDA(cs).getNroDeBoleta("1") + 1;
-        }
-        catch (FormatException)
-        {
-            nro = 1;
-        }
+        int nro = SqlFactoryDA.getGuardarDA(cs).getNroDeBoleta("1") + 1;
         SqlFactoryDA.getGuardarDA(cs).guardarFormulario(nro.ToString(), "D-1", "Importadora Norte", "DT-1", "30-98765432-1", "Comprador", "120 kg", "30-12345678-9", "Camion", "4", "G-1", "AB123CD", "Si", "Importadora Norte", "30-98765432-1", "Responsable Inscripto", "Importadora Norte", "30-98765432-1", "Responsable Inscripto", "Calle 1 234", "CABA", "1000", "Transportes Sur", "Transportes Sur S.A.", "Av. Roca 100", "1");
         Console.WriteLine("Ultima nota: " + SqlFactoryDA.getGuardarDA(cs).getNroDeBoleta("1"));
         Console.WriteLine("Historico: " + SqlFactoryDA.getHistoricoDA(cs).getAll().DtHistorico.Rows.Count);

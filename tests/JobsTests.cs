@@ -80,6 +80,9 @@ namespace NotaDeEntrega.DA.Tests
             da.Delete(id);
             // An unknown ID gives an empty entity, not null.
             Assert.Null(da.LoadDomicilioByID(id).Nombre);
+            // A missing value fails each write, and the error is shown.
+            Assert.Equal(3, Boxes.Shown(() => { da.Save(null, "20-1", "RI", "Calle 1", "1000", "CABA"); da.Update(null, "Domicilio 3", "20-3", "RI", "Calle 3", "3000", "Salta"); da.Delete(null); })
+                .Count(t => t.Contains("was not supplied")));
         }
 
         [Fact]
@@ -94,6 +97,8 @@ namespace NotaDeEntrega.DA.Tests
                 new[] { transportista.Nombre, transportista.RazonSocial, transportista.Cuit, transportista.Domicilio });
             da.Delete(id);
             Assert.Null(da.LoadTransportistasByID(id).Nombre);
+            Assert.Equal(3, Boxes.Shown(() => { da.Save(null, "Razon 1", "30-1", "Ruta 1"); da.Update(null, "Transportista 3", "Razon 3", "30-3", "Ruta 3"); da.Delete(null); })
+                .Count(t => t.Contains("was not supplied")));
         }
 
         [Fact]
@@ -121,9 +126,9 @@ namespace NotaDeEntrega.DA.Tests
         }
 
         [Fact]
-        public void GetNroDeBoleta_CompanyWithoutNotes_Throws()
+        public void GetNroDeBoleta_CompanyWithoutNotes_IsZero()
         {
-            Assert.Throws<FormatException>(() => SqlFactoryDA.getGuardarDA(Cs).getNroDeBoleta("404"));
+            Assert.Equal(0, SqlFactoryDA.getGuardarDA(Cs).getNroDeBoleta("404"));
         }
 
         [Fact]

@@ -43,8 +43,7 @@ namespace NotaDeEntrega.DA.DA
             }
             catch(Exception e)
             {
-                // Unlike the other loaders, this one shows no message: a failure becomes a silent
-                // null the caller must check.
+                MessageBox.Show(e.ToString());
                 return null;
             }
 

@@ -7,7 +7,7 @@ namespace NotaDeEntrega.DA.DA
 {
     /// <summary>
     /// Reads and maintains the client addresses in Domicilios_PROCESOXML. Every method opens its
-    /// own connection and swallows database errors.
+    /// own connection and shows database errors in a message box.
     /// </summary>
     public class DomiciliosDA
     {
@@ -39,7 +39,7 @@ namespace NotaDeEntrega.DA.DA
             }
             catch (Exception e)
             {
-                // Errors are not shown; the caller gets null with no hint of the cause.
+                MessageBox.Show(e.ToString());
                 return null;
             }
 
@@ -108,6 +108,7 @@ namespace NotaDeEntrega.DA.DA
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString());
                 return null;
             }
             finally
@@ -123,7 +124,7 @@ namespace NotaDeEntrega.DA.DA
 
         /// <summary>
         /// Adds a new address row. The ID is not passed, so the table must generate it. Nothing is
-        /// returned, so the caller cannot learn the new ID or whether the insert worked.
+        /// returned, so the caller cannot learn the new ID; a failed insert is shown in a message box.
         /// </summary>
         public void Save(String nombre, String cuit, String condicion_IVA, String domicilio, String cp, String localidad)
         {
@@ -135,7 +136,7 @@ namespace NotaDeEntrega.DA.DA
                     conexion.Open();
                     command.Connection = conexion;
                     // AddWithValue with a null string throws when the command runs, not here, and
-                    // that error is swallowed below, so a null field means no row is written.
+                    // that error is shown below, so a null field means no row is written.
                     command.Parameters.AddWithValue("@nombre", nombre);
                     command.Parameters.AddWithValue("@cuit", cuit);
                     command.Parameters.AddWithValue("@condicion_iva", condicion_IVA);
@@ -148,6 +149,7 @@ namespace NotaDeEntrega.DA.DA
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString());
             }
         }
 
@@ -179,12 +181,13 @@ namespace NotaDeEntrega.DA.DA
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(ex.ToString());
             }
         }
 
         /// <summary>
-        /// Removes the address with this ID. A missing ID or a failed delete both end silently.
+        /// Removes the address with this ID. A missing ID ends silently; a failed delete is shown in a
+        /// message box.
         /// </summary>
         public void Delete(String ID)
         {
@@ -202,7 +205,7 @@ namespace NotaDeEntrega.DA.DA
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(ex.ToString());
             }
         }
 

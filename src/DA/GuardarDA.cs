@@ -330,7 +330,8 @@ namespace NotaDeEntrega.DA.DA
 
         /// <summary>
         /// Returns the highest note number recorded, across all companies if id_empresa is "" and
-        /// for that company otherwise. Example: rows 15 and 16 for a company give 16.
+        /// for that company otherwise, and 0 when there are none. Example: rows 15 and 16 for a
+        /// company give 16.
         /// </summary>
         public int getNroDeBoleta(string id_empresa)
         {
@@ -347,10 +348,9 @@ namespace NotaDeEntrega.DA.DA
                         command.Connection = conexion;
                         command.CommandTimeout = 90;
                         command.CommandText = "select max(nro_de_remito) from NUMERACION_REMITOS";
-                        // With no rows, MAX returns NULL. DBNull.ToString() gives "" and
-                        // Convert.ToInt32("") throws; nothing here catches it, so the caller gets
-                        // the exception.
-                        nroDeRemito= Convert.ToInt32(command.ExecuteScalar().ToString());
+                        // With no rows, MAX returns NULL, which is taken as number 0.
+                        object max = command.ExecuteScalar();
+                        nroDeRemito= Convert.IsDBNull(max) ? 0 : Convert.ToInt32(max);
 
                         return nroDeRemito;
                     }
@@ -366,7 +366,8 @@ namespace NotaDeEntrega.DA.DA
                         // The parameter is named @id_empresa and the SQL uses @ID_EMPRESA. SQL
                         // Server names are case-insensitive by default, so these match.
                         command.CommandText = "select max(nro_de_remito) from NUMERACION_REMITOS where ID_EMPRESA=@ID_EMPRESA";
-                        nroDeRemito = Convert.ToInt32(command.ExecuteScalar().ToString());
+                        object max = command.ExecuteScalar();
+                        nroDeRemito = Convert.IsDBNull(max) ? 0 : Convert.ToInt32(max);
                     }
                 }
             }

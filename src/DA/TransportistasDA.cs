@@ -52,9 +52,9 @@ namespace NotaDeEntrega.DA.DA
                     return dclientes;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.ToString());
                 return null;
             }
             finally
@@ -89,10 +89,9 @@ namespace NotaDeEntrega.DA.DA
                     
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-               
+                MessageBox.Show(ex.ToString());
             }
            }
          public Transportistas LoadTransportistasByID(string ID)
@@ -201,10 +200,9 @@ namespace NotaDeEntrega.DA.DA
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
-               
+                MessageBox.Show(ex.ToString());
             }
            
         }
@@ -237,9 +235,9 @@ namespace NotaDeEntrega.DA.DA
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                MessageBox.Show(ex.ToString());
             }
             finally
             {

@@ -46,7 +46,7 @@ namespace NotaDeEntrega.DA.DA
             checkversion = versioncheck.ToString();
             
             
-                if (!checkversion.Contains(appversion))
+                if (checkversion.Trim() != appversion)
                 {
                 //if not same then prompt a dialog and direct to download
                     DialogResult willupdate = MessageBox.Show("Nueva versión disponible\n\n\n¿Actualizar a la versión " + versioncheck + "?", "Actualización Dispomible", MessageBoxButtons.YesNo,MessageBoxIcon.Information);
