@@ -41,14 +41,14 @@ namespace NotaDeEntrega.DA.DA
                 try
                 {
                     //Registro 
-                    using (SqlCommand command44 = new SqlCommand())
+                    using (SqlCommand cmdFormulario = new SqlCommand())
                     {
-                        command44.Connection = conexion;
-                        command44.Transaction = myTrans;
+                        cmdFormulario.Connection = conexion;
+                        cmdFormulario.Transaction = myTrans;
                         // A 90-second timeout, where the default is 30, gives the procedure and
                         // the insert more time on a slow server.
-                        command44.CommandTimeout = 90;
-                        command44.CommandType = System.Data.CommandType.StoredProcedure;
+                        cmdFormulario.CommandTimeout = 90;
+                        cmdFormulario.CommandType = System.Data.CommandType.StoredProcedure;
 
 
                         // Every parameter below uses the same rule. An empty string becomes
@@ -56,236 +56,236 @@ namespace NotaDeEntrega.DA.DA
                         // blank.
                         if (String.IsNullOrEmpty(Nroboleta))
                         {
-                            command44.Parameters.AddWithValue("@nro_nota", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@nro_nota", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@nro_nota", Nroboleta);
+                            cmdFormulario.Parameters.AddWithValue("@nro_nota", Nroboleta);
                         }
 
                         if (String.IsNullOrEmpty(despacho))
                         {
-                            command44.Parameters.AddWithValue("@despacho", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@despacho", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@despacho", despacho);
+                            cmdFormulario.Parameters.AddWithValue("@despacho", despacho);
                         }
 
                         if (String.IsNullOrEmpty(cliente))
                         {
-                            command44.Parameters.AddWithValue("@cliente", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@cliente", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@cliente", cliente);
+                            cmdFormulario.Parameters.AddWithValue("@cliente", cliente);
                         }
 
 
                         if (String.IsNullOrEmpty(documentoDeTransporte))
                         {
-                            command44.Parameters.AddWithValue("@documentoDeTransporte", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@documentoDeTransporte", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@documentoDeTransporte", documentoDeTransporte);
+                            cmdFormulario.Parameters.AddWithValue("@documentoDeTransporte", documentoDeTransporte);
                         }
 
                         if (String.IsNullOrEmpty(CUITimportadorExportador))
                         {
-                            command44.Parameters.AddWithValue("@CUITimportadorExportador", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@CUITimportadorExportador", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@CUITimportadorExportador", CUITimportadorExportador);
+                            cmdFormulario.Parameters.AddWithValue("@CUITimportadorExportador", CUITimportadorExportador);
                         }
 
                         if (String.IsNullOrEmpty(compradorVendedor))
                         {
-                            command44.Parameters.AddWithValue("@compradorVendedor", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@compradorVendedor", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@compradorVendedor", compradorVendedor);
+                            cmdFormulario.Parameters.AddWithValue("@compradorVendedor", compradorVendedor);
                         }
 
                         if (String.IsNullOrEmpty(pesoBrutoBultos))
                         {
-                            command44.Parameters.AddWithValue("@pesoBrutoBultos", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@pesoBrutoBultos", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@pesoBrutoBultos", pesoBrutoBultos);
+                            cmdFormulario.Parameters.AddWithValue("@pesoBrutoBultos", pesoBrutoBultos);
                         }
 
                         if (String.IsNullOrEmpty(CUITransportista))
                         {
-                            command44.Parameters.AddWithValue("@CUITransportista", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@CUITransportista", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@CUITransportista", CUITransportista);
+                            cmdFormulario.Parameters.AddWithValue("@CUITransportista", CUITransportista);
                         }
 
 
                         if (String.IsNullOrEmpty(medioDeTransporte))
                         {
-                            command44.Parameters.AddWithValue("@mediodetransporte", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@mediodetransporte", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@mediodetransporte", medioDeTransporte);
+                            cmdFormulario.Parameters.AddWithValue("@mediodetransporte", medioDeTransporte);
                         }
 
                         if (String.IsNullOrEmpty(cantidadDeBultos))
                         {
-                            command44.Parameters.AddWithValue("@cantidaddebultos", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@cantidaddebultos", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@cantidaddebultos", cantidadDeBultos);
+                            cmdFormulario.Parameters.AddWithValue("@cantidaddebultos", cantidadDeBultos);
                         }
 
 
                         if (String.IsNullOrEmpty(nroDeGuia))
                         {
-                            command44.Parameters.AddWithValue("@nroDeGuia", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@nroDeGuia", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@nroDeGuia", nroDeGuia);
+                            cmdFormulario.Parameters.AddWithValue("@nroDeGuia", nroDeGuia);
                         }
 
                         if (String.IsNullOrEmpty(matriculaMedioTransporte))
                         {
-                            command44.Parameters.AddWithValue("@matriculaMedioTransporte", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@matriculaMedioTransporte", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@matriculaMedioTransporte", matriculaMedioTransporte);
+                            cmdFormulario.Parameters.AddWithValue("@matriculaMedioTransporte", matriculaMedioTransporte);
                         }
 
                         if (String.IsNullOrEmpty(inscriptoEnIVA))
                         {
-                            command44.Parameters.AddWithValue("@inscriptoenIVA", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@inscriptoenIVA", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@inscriptoenIVA", inscriptoEnIVA);
+                            cmdFormulario.Parameters.AddWithValue("@inscriptoenIVA", inscriptoEnIVA);
                         }
 
                         if (String.IsNullOrEmpty(nombreCliente))
                         {
-                            command44.Parameters.AddWithValue("@nombreCliente", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@nombreCliente", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@nombreCliente", nombreCliente);
+                            cmdFormulario.Parameters.AddWithValue("@nombreCliente", nombreCliente);
                         }
 
                         if (String.IsNullOrEmpty(cuitCliente))
                         {
-                            command44.Parameters.AddWithValue("@cuitCliente", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@cuitCliente", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@cuitCliente", cuitCliente);
+                            cmdFormulario.Parameters.AddWithValue("@cuitCliente", cuitCliente);
                         }
 
                         if (String.IsNullOrEmpty(condicionIVACliente))
                         {
-                            command44.Parameters.AddWithValue("@condicionIVACliente", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@condicionIVACliente", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@condicionIVACliente", condicionIVACliente);
+                            cmdFormulario.Parameters.AddWithValue("@condicionIVACliente", condicionIVACliente);
                         }
 
                         if (String.IsNullOrEmpty(nombreClienteDomicilio))
                         {
-                            command44.Parameters.AddWithValue("@nombreClienteDomicilio", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@nombreClienteDomicilio", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@nombreClienteDomicilio", nombreClienteDomicilio);
+                            cmdFormulario.Parameters.AddWithValue("@nombreClienteDomicilio", nombreClienteDomicilio);
                         }
 
                         if (String.IsNullOrEmpty(CUITClienteDomicilio))
                         {
-                            command44.Parameters.AddWithValue("@cuitclienteDomicilio", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@cuitclienteDomicilio", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@cuitclienteDomicilio", CUITClienteDomicilio);
+                            cmdFormulario.Parameters.AddWithValue("@cuitclienteDomicilio", CUITClienteDomicilio);
                         }
 
                         if (String.IsNullOrEmpty(condicionIVADomicilio))
                         {
-                            command44.Parameters.AddWithValue("@condicionIVADomicilio", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@condicionIVADomicilio", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@condicionIVADomicilio", condicionIVADomicilio);
+                            cmdFormulario.Parameters.AddWithValue("@condicionIVADomicilio", condicionIVADomicilio);
                         }
 
                         if (String.IsNullOrEmpty(domicilio))
                         {
-                            command44.Parameters.AddWithValue("@domicilio", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@domicilio", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@domicilio", domicilio);
+                            cmdFormulario.Parameters.AddWithValue("@domicilio", domicilio);
                         }
 
                         if (String.IsNullOrEmpty(localidad))
                         {
-                            command44.Parameters.AddWithValue("@localidad", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@localidad", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@localidad", localidad);
+                            cmdFormulario.Parameters.AddWithValue("@localidad", localidad);
                         }
 
                         if (String.IsNullOrEmpty(CP))
                         {
-                            command44.Parameters.AddWithValue("@CP", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@CP", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@CP", CP);
+                            cmdFormulario.Parameters.AddWithValue("@CP", CP);
                         }
 
                         if (String.IsNullOrEmpty(nombreTransportista))
                         {
-                            command44.Parameters.AddWithValue("@nombreTransportista", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@nombreTransportista", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@nombreTransportista", nombreTransportista);
+                            cmdFormulario.Parameters.AddWithValue("@nombreTransportista", nombreTransportista);
                         }
 
                         if (String.IsNullOrEmpty(RazonSocialTransportista))
                         {
-                            command44.Parameters.AddWithValue("@RazonSocialTransportista", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@RazonSocialTransportista", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@RazonSocialTransportista", RazonSocialTransportista);
+                            cmdFormulario.Parameters.AddWithValue("@RazonSocialTransportista", RazonSocialTransportista);
                         }
 
                         if (String.IsNullOrEmpty(domicilioTransportista))
                         {
-                            command44.Parameters.AddWithValue("@domicilioTransportista", DBNull.Value);
+                            cmdFormulario.Parameters.AddWithValue("@domicilioTransportista", DBNull.Value);
                         }
                         else
                         {
-                            command44.Parameters.AddWithValue("@domicilioTransportista", domicilioTransportista);
+                            cmdFormulario.Parameters.AddWithValue("@domicilioTransportista", domicilioTransportista);
                         }
 
                         // The procedure name is set after the parameters. The order does not
                         // matter because nothing runs until ExecuteNonQuery.
-                        command44.CommandText = "SP_INSERTAR_FORMULARIO_NE";
-                        command44.ExecuteNonQuery();
+                        cmdFormulario.CommandText = "SP_INSERTAR_FORMULARIO_NE";
+                        cmdFormulario.ExecuteNonQuery();
                     }
                     
                     // The number row is written after the note, inside the same transaction. If
