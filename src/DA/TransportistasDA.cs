@@ -45,11 +45,11 @@ namespace NotaDeEntrega.DA.DA
 
                     adapter.Fill(dt);
 
-                    Transportistas dclientes = new Transportistas();
+                    Transportistas transportistas = new Transportistas();
 
-                    dclientes.Dttransportistas = dt;
+                    transportistas.Dttransportistas = dt;
 
-                    return dclientes;
+                    return transportistas;
                 }
             }
             catch (Exception ex)
@@ -96,7 +96,7 @@ namespace NotaDeEntrega.DA.DA
            }
          public Transportistas LoadTransportistasByID(string ID)
         {
-            Transportistas dclientes = new Transportistas();
+            Transportistas transportistas = new Transportistas();
 
             SqlDataReader reader = null;
 
@@ -123,28 +123,28 @@ namespace NotaDeEntrega.DA.DA
                         if (!Convert.IsDBNull(reader["nombre"]))
                         {
 
-                            dclientes.Nombre = reader["nombre"].ToString();
+                            transportistas.Nombre = reader["nombre"].ToString();
 
                         }
 
                         if (!Convert.IsDBNull(reader["Razon_social"]))
                         {
 
-                            dclientes.RazonSocial = reader["Razon_social"].ToString();
+                            transportistas.RazonSocial = reader["Razon_social"].ToString();
 
                         }
 
                         if (!Convert.IsDBNull(reader["CUIT"]))
                         {
 
-                            dclientes.Cuit = reader["CUIT"].ToString();
+                            transportistas.Cuit = reader["CUIT"].ToString();
 
                         }
 
                         if (!Convert.IsDBNull(reader["domicilio"]))
                         {
 
-                            dclientes.Domicilio = reader["domicilio"].ToString();
+                            transportistas.Domicilio = reader["domicilio"].ToString();
 
                         }
 
@@ -153,7 +153,7 @@ namespace NotaDeEntrega.DA.DA
                     }
 
 
-                    return dclientes;
+                    return transportistas;
 
                 }
             }
