@@ -314,7 +314,7 @@ namespace NotaDeEntrega.DA.DA
                     // After the error message, the rollback is tried. If it also fails, for
                     // example because the connection dropped, that is reported separately. The
                     // method never rethrows, so the caller cannot tell a save from a failure.
-                    MessageBox.Show("Ha ocurrido un error al insertar los registros en la base. Se hara un Rollback."+e.Message.ToString());
+                    MessageBox.Show("Ha ocurrido un error al insertar los registros en la base. Se hara un Rollback."+e.Message);
                     try
                     {
                         myTrans.Rollback();
@@ -322,7 +322,7 @@ namespace NotaDeEntrega.DA.DA
                     catch (Exception ex2)
                     {   
                         MessageBox.Show("Rollback error "+ex2.GetType());
-                        MessageBox.Show(ex2.Message.ToString());  
+                        MessageBox.Show(ex2.Message);  
                     }         
                 }
             }

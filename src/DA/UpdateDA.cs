@@ -38,15 +38,13 @@ namespace NotaDeEntrega.DA.DA
             try
             {
             string appversion = ConfigurationManager.AppSettings["VersionEnsamblado"].ToString();
-            string checkversion;
             
           //  Get the file and download
             WebClient wb = new WebClient();
             string versioncheck = wb.DownloadString("http://updates.example/sistemas/NotasDeEntrega/cliente//version.txt");
-            checkversion = versioncheck.ToString();
             
             
-                if (checkversion.Trim() != appversion)
+                if (versioncheck.Trim() != appversion)
                 {
                 //if not same then prompt a dialog and direct to download
                     DialogResult willupdate = MessageBox.Show("Nueva versión disponible\n\n\n¿Actualizar a la versión " + versioncheck + "?", "Actualización Dispomible", MessageBoxButtons.YesNo,MessageBoxIcon.Information);
@@ -55,7 +53,7 @@ namespace NotaDeEntrega.DA.DA
                 if (willupdate == DialogResult.Yes)
                 {
                     Process.Start("http://updates.example/sistemas/NotasDeEntrega/cliente/setupNotaDeEntregaCliente.exe");
-                    Save("VersionEnsamblado", checkversion);
+                    Save("VersionEnsamblado", versioncheck);
                     Application.Exit();
                 }
 
@@ -69,7 +67,7 @@ namespace NotaDeEntrega.DA.DA
             catch (Exception ex)
             {
 
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
 
             }
 
