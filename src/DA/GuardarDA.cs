@@ -23,7 +23,7 @@ namespace NotaDeEntrega.DA.DA
 
         /// <summary>
         /// All values arrive as strings. Any that are null or empty are sent as SQL NULL. The
-        /// stored procedure receives 23 of the fields; id_empresa is used only for the numbering
+        /// stored procedure receives 25 of the fields; id_empresa is used only for the numbering
         /// row.
         /// </summary>
         public void guardarFormulario(String Nroboleta, String despacho, String cliente, String documentoDeTransporte, String CUITimportadorExportador, String compradorVendedor, String pesoBrutoBultos, String CUITransportista, String medioDeTransporte, String cantidadDeBultos, String nroDeGuia, String matriculaMedioTransporte, String inscriptoEnIVA, String nombreCliente, String cuitCliente, String condicionIVACliente, String nombreClienteDomicilio, String CUITClienteDomicilio, String condicionIVADomicilio, String domicilio, String localidad, String CP, String nombreTransportista, String RazonSocialTransportista, String domicilioTransportista, string id_empresa)
@@ -339,7 +339,7 @@ namespace NotaDeEntrega.DA.DA
             using (SqlConnection conexion = new SqlConnection(connectionString))
             {
                 // Only an empty string selects the all-companies query. A null id_empresa takes
-                // the filtered branch and matches no rows.
+                // the filtered branch, where the unsupplied parameter makes the query throw.
                 if (id_empresa == "")
                 {
                     using (SqlCommand command = new SqlCommand())
